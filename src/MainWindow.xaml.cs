@@ -302,6 +302,7 @@ namespace DrFolder
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
                 dlg.DefaultExt = ".ico";
                 dlg.Filter = "Icon Files (*.ico)|*.ico";
+                dlg.InitialDirectory = App.RegSettings["BrowseIcoFile_InitPath", ""];
                 if (dlg.ShowDialog() == true)
                 {
                     string ico = dlg.FileName;
