@@ -100,11 +100,6 @@ namespace DrFolderCmd
                 File.SetAttributes(ini, FileAttributes.Normal);
                 lines.AddRange(File.ReadAllLines(ini));
             }
-            else if (iconResource == null)
-            {
-                folder.Attributes &= ~FileAttributes.ReadOnly;
-                return;
-            }
 
             int section = lines.FindIndex(l => l.Trim().Equals(Section, StringComparison.OrdinalIgnoreCase));
             if (section < 0)
@@ -124,18 +119,12 @@ namespace DrFolderCmd
                     end++;
             }
 
+            // A reset drops an icon section left empty, and a desktop.ini with nothing else in it.
             if (iconResource != null)
-            {
                 lines.Insert(section + 1, "IconResource=" + iconResource);
-                File.WriteAllLines(ini, lines.ToArray(), System.Text.Encoding.Unicode);
-                File.SetAttributes(ini, FileAttributes.Hidden | FileAttributes.System);
-                folder.Attributes |= FileAttributes.ReadOnly;
-                return;
-            }
-
-            // An icon section left empty goes, and so does a desktop.ini with nothing else in it.
-            if (lines.GetRange(section + 1, end - section - 1).TrueForAll(l => l.Trim().Length == 0))
+            else if (lines.GetRange(section + 1, end - section - 1).TrueForAll(l => l.Trim().Length == 0))
                 lines.RemoveRange(section, end - section);
+
             if (lines.TrueForAll(l => l.Trim().Length == 0))
                 File.Delete(ini);
             else
@@ -143,7 +132,10 @@ namespace DrFolderCmd
                 File.WriteAllLines(ini, lines.ToArray(), System.Text.Encoding.Unicode);
                 File.SetAttributes(ini, FileAttributes.Hidden | FileAttributes.System);
             }
-            folder.Attributes &= ~FileAttributes.ReadOnly;
+            if (iconResource != null)
+                folder.Attributes |= FileAttributes.ReadOnly;
+            else
+                folder.Attributes &= ~FileAttributes.ReadOnly;
         }
     }
 }
