@@ -45,10 +45,11 @@ namespace DrFolder
 
                     System.Type itemType = item.GetType();
 
-                    string itemName = (string)itemType.InvokeMember("Name", System.Reflection.BindingFlags.GetProperty, null, item, null);
+                    string itemName = (string)itemType.InvokeMember("FullName", System.Reflection.BindingFlags.GetProperty, null, item, null);
 
-                    // Only shell windows whose Name is exactly this string are refreshed.
-                    if (itemName == "Windows Explorer")
+                    // Only shell windows of explorer.exe are refreshed; their display name differs by
+                    // Windows version and language.
+                    if (string.Equals(System.IO.Path.GetFileName(itemName), "explorer.exe", StringComparison.OrdinalIgnoreCase))
                     {
                         itemType.InvokeMember("Refresh", System.Reflection.BindingFlags.InvokeMethod, null, item, null);
                     }
@@ -224,6 +225,7 @@ namespace DrFolder
                 }
             }
             );
+            versionCheckThread.IsBackground = true;
             versionCheckThread.Start();
 
             // begin update foler icons ...
@@ -395,24 +397,27 @@ namespace DrFolder
                 startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
                 startWithFont.Arguments = sb.ToString();
 
-                Process p = System.Diagnostics.Process.Start(startWithFont);
-                // Blocks the UI thread until the command tool exits.
-                p.WaitForExit();
-                // Exit code 2 from the command tool leads to a second run with the same arguments
-                // through the "runas" verb. That asks for elevation, and this window waits for
-                // that run too.
-                if (p.ExitCode == 2)
+                using (Process p = System.Diagnostics.Process.Start(startWithFont))
                 {
-                    startWithFont.Verb = "runas";
-                    Process p1 = System.Diagnostics.Process.Start(startWithFont);
-                    p1.WaitForExit();
+                    // Blocks the UI thread until the command tool exits.
+                    p.WaitForExit();
+                    // Exit code 2 from the command tool leads to a second run with the same arguments
+                    // through the "runas" verb. That asks for elevation, and this window waits for
+                    // that run too.
+                    if (p.ExitCode == 2)
+                    {
+                        startWithFont.Verb = "runas";
+                        using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                            p1.WaitForExit();
+                    }
                 }
 
                 RefreshWindowsExplorer();
                 result = true;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Error);
                 result = false;
             }
             return result;
@@ -471,18 +476,21 @@ namespace DrFolder
                 startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
                 startWithFont.Arguments = sb.ToString();
 
-                Process p = System.Diagnostics.Process.Start(startWithFont);
-                p.WaitForExit();
-                if (p.ExitCode == 2)
+                using (Process p = System.Diagnostics.Process.Start(startWithFont))
                 {
-                    startWithFont.Verb = "runas";
-                    Process p1 = System.Diagnostics.Process.Start(startWithFont);
-                    p1.WaitForExit();
+                    p.WaitForExit();
+                    if (p.ExitCode == 2)
+                    {
+                        startWithFont.Verb = "runas";
+                        using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                            p1.WaitForExit();
+                    }
                 }
                 RefreshWindowsExplorer();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -619,14 +627,15 @@ namespace DrFolder
                 // per-folder changes, which elevate only on exit code 2.
                 startWithFont.Verb = "runas";
 
-                Process p1 = System.Diagnostics.Process.Start(startWithFont);
-                p1.WaitForExit();
+                using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                    p1.WaitForExit();
                 // Shown after the tool exits, whether or not the change succeeded.
                 MessageBox.Show(App.Lang["ReloginTip"], App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Information);
 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -645,13 +654,14 @@ namespace DrFolder
                 startWithFont.Arguments = sb.ToString();
                 startWithFont.Verb = "runas";
 
-                Process p1 = System.Diagnostics.Process.Start(startWithFont);
-                p1.WaitForExit();
+                using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                    p1.WaitForExit();
                 MessageBox.Show(App.Lang["ReloginTip"], App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Information);
 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
