@@ -391,13 +391,13 @@ namespace DrFolder
                 sb.AppendFormat("-ico {0} ", QuoteArgument(icofile));
                 sb.AppendFormat("-subdir {0} ", checkBoxApplyToSubDirs.IsChecked == true ? "yes" : "no");
 
-                ProcessStartInfo startWithFont = new ProcessStartInfo();
-                startWithFont.UseShellExecute = true;
-                startWithFont.FileName = App.drFolderCmdFile;
-                startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
-                startWithFont.Arguments = sb.ToString();
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.UseShellExecute = true;
+                startInfo.FileName = App.drFolderCmdFile;
+                startInfo.WorkingDirectory = YLLibs.Global.ModulePath;
+                startInfo.Arguments = sb.ToString();
 
-                using (Process p = System.Diagnostics.Process.Start(startWithFont))
+                using (Process p = System.Diagnostics.Process.Start(startInfo))
                 {
                     // Blocks the UI thread until the command tool exits.
                     p.WaitForExit();
@@ -406,8 +406,8 @@ namespace DrFolder
                     // that run too.
                     if (p.ExitCode == 2)
                     {
-                        startWithFont.Verb = "runas";
-                        using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                        startInfo.Verb = "runas";
+                        using (Process p1 = System.Diagnostics.Process.Start(startInfo))
                             p1.WaitForExit();
                     }
                 }
@@ -470,19 +470,19 @@ namespace DrFolder
                 // Resetting sends the same switches as applying, just without -ico.
                 sb.AppendFormat("-subdir {0} ", checkBoxApplyToSubDirs.IsChecked == true ? "yes" : "no");
 
-                ProcessStartInfo startWithFont = new ProcessStartInfo();
-                startWithFont.UseShellExecute = true;
-                startWithFont.FileName = App.drFolderCmdFile;
-                startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
-                startWithFont.Arguments = sb.ToString();
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.UseShellExecute = true;
+                startInfo.FileName = App.drFolderCmdFile;
+                startInfo.WorkingDirectory = YLLibs.Global.ModulePath;
+                startInfo.Arguments = sb.ToString();
 
-                using (Process p = System.Diagnostics.Process.Start(startWithFont))
+                using (Process p = System.Diagnostics.Process.Start(startInfo))
                 {
                     p.WaitForExit();
                     if (p.ExitCode == 2)
                     {
-                        startWithFont.Verb = "runas";
-                        using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                        startInfo.Verb = "runas";
+                        using (Process p1 = System.Diagnostics.Process.Start(startInfo))
                             p1.WaitForExit();
                     }
                 }
@@ -618,16 +618,16 @@ namespace DrFolder
                 sb.AppendFormat("-ico {0} ", QuoteArgument(icofile));
                 sb.AppendFormat("-set_sysdefault_folder {0} ", "yes");
 
-                ProcessStartInfo startWithFont = new ProcessStartInfo();
-                startWithFont.UseShellExecute = true;
-                startWithFont.FileName = App.drFolderCmdFile;
-                startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
-                startWithFont.Arguments = sb.ToString();
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.UseShellExecute = true;
+                startInfo.FileName = App.drFolderCmdFile;
+                startInfo.WorkingDirectory = YLLibs.Global.ModulePath;
+                startInfo.Arguments = sb.ToString();
                 // Changing the system default folder icon always asks for elevation, unlike
                 // per-folder changes, which elevate only on exit code 2.
-                startWithFont.Verb = "runas";
+                startInfo.Verb = "runas";
 
-                using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                using (Process p1 = System.Diagnostics.Process.Start(startInfo))
                     p1.WaitForExit();
                 // Shown after the tool exits, whether or not the change succeeded.
                 MessageBox.Show(App.Lang["ReloginTip"], App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Information);
@@ -647,14 +647,14 @@ namespace DrFolder
 
             try
             {
-                ProcessStartInfo startWithFont = new ProcessStartInfo();
-                startWithFont.UseShellExecute = true;
-                startWithFont.FileName = App.drFolderCmdFile;
-                startWithFont.WorkingDirectory = YLLibs.Global.ModulePath;
-                startWithFont.Arguments = sb.ToString();
-                startWithFont.Verb = "runas";
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.UseShellExecute = true;
+                startInfo.FileName = App.drFolderCmdFile;
+                startInfo.WorkingDirectory = YLLibs.Global.ModulePath;
+                startInfo.Arguments = sb.ToString();
+                startInfo.Verb = "runas";
 
-                using (Process p1 = System.Diagnostics.Process.Start(startWithFont))
+                using (Process p1 = System.Diagnostics.Process.Start(startInfo))
                     p1.WaitForExit();
                 MessageBox.Show(App.Lang["ReloginTip"], App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Information);
 
