@@ -30,7 +30,7 @@ namespace DrFolder
             // only.
             try
             {
-                SHChangeNotify(0x8000000, 0x1000, System.IntPtr.Zero, IntPtr.Zero);
+                SHChangeNotify(0x8000000, 0x1000, IntPtr.Zero, IntPtr.Zero);
 
                 System.Type shellAppType = Type.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000"), true);
                 object shell = Activator.CreateInstance(shellAppType);
@@ -307,8 +307,7 @@ namespace DrFolder
                 dlg.InitialDirectory = App.RegSettings["BrowseIcoFile_InitPath", ""];
                 if (dlg.ShowDialog() == true)
                 {
-                    string ico = dlg.FileName;
-                    textBoxIcoFile.Text = ico;
+                    textBoxIcoFile.Text = dlg.FileName;
                     App.RegSettings["BrowseIcoFile_InitPath"] = System.IO.Path.GetDirectoryName(dlg.FileName);
                 }
             }
@@ -579,7 +578,7 @@ namespace DrFolder
         {
             // The window closes only when ApplyIco reports success. Validation errors and
             // exceptions keep it open.
-            if (ApplyIco() == true)
+            if (ApplyIco())
             {
                 this.Close();
             }
@@ -718,12 +717,9 @@ namespace DrFolder
                 {
                     xd.Load(reader);
                 }
-                System.Xml.XmlNodeList nodeList;
-                System.Xml.XmlNode root;
-                root = xd.DocumentElement;
                 // Only the first item of the RSS channel is used. Its title and link must both be
                 // present, or the resulting exception leaves both strings empty.
-                nodeList = root.SelectNodes("/rss/channel/item");
+                System.Xml.XmlNodeList nodeList = xd.DocumentElement.SelectNodes("/rss/channel/item");
                 if (nodeList.Count > 0)
                 {
                     System.Xml.XmlNode node = nodeList[0];
